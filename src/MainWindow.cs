@@ -26,6 +26,7 @@ namespace AtlasGuardian
         static extern int SetCurrentProcessExplicitAppUserModelID(
             [MarshalAs(UnmanagedType.LPWStr)] string AppID);
         const string _aumId = "RenreTor.AtlasGuardian";
+        const string GuardianPipeName = "AtlasGuardianCore";
 
         // ----- Tray / Timer -----
         private System.Windows.Forms.NotifyIcon _tray;

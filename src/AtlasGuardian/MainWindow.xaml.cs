@@ -11,6 +11,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Microsoft.Win32;
+using AtlasPlatform;
 using Path = System.IO.Path;
 
 namespace AtlasGuardian
