@@ -245,7 +245,7 @@ public partial class MainWindow : AtlasApp {
                 {"deviceId",GuardianDeviceId()},
                 {"message",message??""},
                 {"context",context??""},
-                {"language", _lang=="th"?"TH":"EN"}
+                {"language", _lang=="TH"?"TH":"EN"}
             };
             string json = new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(payload);
             HttpWebRequest req = (HttpWebRequest)WebRequest.Create("https://app.guardian-cloud.example/api/guardian/ai");
