@@ -104,15 +104,7 @@ public partial class MainWindow : AtlasApp {
 
     private void AppendEmbChat(bool isUser, string text) {
         if (_embChatPanel == null) return;
-        var bubble = new Border {
-            Background=BD(isUser ? "#1e3a5f" : (_isDark?"#1a2535":"#F1F5F9")),
-            CornerRadius=new CornerRadius(10), Padding=new Thickness(10,8,10,8),
-            Margin=isUser?new Thickness(40,3,0,3):new Thickness(0,3,20,3),
-            HorizontalAlignment=isUser?HorizontalAlignment.Right:HorizontalAlignment.Left
-        };
-        bubble.Child = new TextBlock { Text=text, Foreground=isUser?Brushes.White:TxMain(),
-            FontSize=12, TextWrapping=TextWrapping.Wrap, LineHeight=18 };
-        _embChatPanel.Children.Add(bubble);
+        _embChatPanel.Children.Add(ChatBubble(isUser, text));
         if (_embChatScroll != null) _embChatScroll.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Loaded, (Action)(() => _embChatScroll.ScrollToEnd()));
     }
 

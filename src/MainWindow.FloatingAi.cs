@@ -107,7 +107,8 @@ public partial class MainWindow : AtlasApp {
         Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Input, (Action)(() => box.Focus()));
     }
 
-    private Border AppendFloatChat(bool isUser, string text) {
+    // one chat bubble, shared by the embedded and the floating panel
+    private Border ChatBubble(bool isUser, string text) {
         var bubble = new Border {
             Background=BD(isUser ? "#1e3a5f" : (_isDark?"#1a2535":"#F1F5F9")),
             CornerRadius=new CornerRadius(10), Padding=new Thickness(10,8,10,8),
@@ -116,6 +117,11 @@ public partial class MainWindow : AtlasApp {
         };
         bubble.Child = new TextBlock { Text=text, Foreground=isUser?Brushes.White:TxMain(),
             FontSize=12, TextWrapping=TextWrapping.Wrap, LineHeight=18 };
+        return bubble;
+    }
+
+    private Border AppendFloatChat(bool isUser, string text) {
+        var bubble = ChatBubble(isUser, text);
         _floatChatPanel.Children.Add(bubble);
         _floatChatScroll.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Loaded, (Action)(() => _floatChatScroll.ScrollToEnd()));
         return bubble;
