@@ -48,10 +48,13 @@ namespace AtlasGuardian
                 new string[] { "Timeline", "\uE81C", "Storage Timeline", "ประวัติพื้นที่" },
                 new string[] { "Security", "\uE72E", "Security Center", "ความปลอดภัย" },
                 new string[] { "Notifications", "\uE7F7", "Notifications", "การแจ้งเตือน" },
+                new string[] { "Startup", "\uE7E8", "Startup Programs", "โปรแกรมที่เปิดพร้อมเครื่อง" },
                 new string[] { "|SMART", "", "SMART TOOLS", "เครื่องมือ AI" },
                 new string[] { "Downloads", "\uE896", "Download Watcher", "ดาวน์โหลด" },
                 new string[] { "StartupApp", "\uE7E8", "ATLAS Startup™", "ATLAS Startup™" },
                 new string[] { "|APP", "", "APP", "แอป" },
+                new string[] { "Apps", "\uE71D", "Apps", "แอป" },
+                new string[] { "AllTools", "\uE71D", "All Tools", "เครื่องมือทั้งหมด" },
                 new string[] { "Settings", "\uE713", "Settings", "ตั้งค่า" },
             };
         }

@@ -93,10 +93,10 @@ namespace AtlasGuardian
             head.Children.Add(check);
             sp.Children.Add(head);
 
-            bool never = string.IsNullOrEmpty(ci.CheckedAt);
+            bool never = string.IsNullOrEmpty(ci.CheckedAt) && AtlasAI.Recall("cloudOnline") != "false";
             string stateClr = ci.Online ? "#22c55e" : never ? "#64748b" : "#ef4444";
             DateTime at;
-            string when = never ? "" : "  ·  " + T("checked ", "ตรวจเมื่อ ") + (DateTime.TryParse(ci.CheckedAt, out at) ? at.ToString("dd/MM HH:mm") : ci.CheckedAt);
+            string when = string.IsNullOrEmpty(ci.CheckedAt) ? "" : "  ·  " + T("checked ", "ตรวจเมื่อ ") + (DateTime.TryParse(ci.CheckedAt, out at) ? at.ToString("dd/MM HH:mm") : ci.CheckedAt);
             StackPanel state = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(0, 0, 0, 8) };
             state.Children.Add(new Border { Width = 8, Height = 8, CornerRadius = new CornerRadius(4), Background = BD(stateClr), VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(0, 0, 8, 0) });
             state.Children.Add(new TextBlock { Text = (ci.Online ? T("Online", "ออนไลน์") : never ? T("Not checked yet", "ยังไม่ได้ตรวจสอบ") : T("Offline", "ออฟไลน์")) + when, FontSize = 12, Foreground = TxSub() });

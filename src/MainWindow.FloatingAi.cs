@@ -171,6 +171,14 @@ public partial class MainWindow : AtlasApp {
 
     // Offline answer from this PC's own health data; may run on a worker thread (no UI access).
     private string BuildLocalGuardianAiReply(string message, string error) {
+        var rep = _diagReport;
+        if (rep != null && message.StartsWith("อาการ: " + rep.SymptomName + "\n")) {
+            var db = new StringBuilder(T("Diagnosis: ", "ผลตรวจอาการ: ") + rep.SymptomName + T(" — what to do, most important first:", " — ควรทำตามลำดับความสำคัญ:"));
+            int n = 1;
+            foreach (var c in rep.Causes)
+                db.Append("\n" + n++ + ". " + c.Title + " · " + c.Percent + "%\n   " + T("Next step: ", "ควรทำ: ") + c.DoNow);
+            return db.ToString();
+        }
         var h = _health ?? SampleHealth();
         var procs = _perfProcesses;
         var sb = new StringBuilder();

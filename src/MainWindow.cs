@@ -156,7 +156,7 @@ namespace AtlasGuardian
                         PipeDirection.InOut,
                         NamedPipeServerStream.MaxAllowedServerInstances,
                         PipeTransmissionMode.Byte,
-                        PipeOptions.None);
+                        PipeOptions.Asynchronous);
                     pipe.WaitForConnection();
                     var captured = pipe;
                     var t = new Thread(() => HandleAppClient(captured)) { IsBackground = true };

@@ -215,7 +215,7 @@ namespace AtlasGuardian
             else if (AtlasAI.Recall("lastGuardianHome") != today)
             {
                 AtlasAI.Remember("lastGuardianHome", today);
-                var h = _health ?? SampleHealth();
+                var h = _health ?? CollectHealth();
                 var widget = new AtlasHomeWidget(h, () => { NavigateTo("Dashboard"); Show(); Activate(); });
                 widget.Show();
             }
