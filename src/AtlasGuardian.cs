@@ -95,17 +95,13 @@ namespace AtlasGuardian
                 case "Settings":     return BuildSettingsView();
                 case "AllTools":     return BuildAllToolsView();
                 case "AutoBackup":
-                    LaunchAtlasTool("AutoBackupPro.exe");
-                    return BuildToolLaunchedView("ATLAS Backup", "\uE8B7", "#3B82F6");
+                    return BuildToolLaunchedView("ATLAS Backup", "\uE8B7", "#3B82F6", LaunchAtlasTool("AutoBackupPro.exe"));
                 case "DriveClear":
-                    LaunchAtlasTool("DriveClearPro.exe");
-                    return BuildToolLaunchedView("ATLAS Clear", "\uE74D", "#10B981");
+                    return BuildToolLaunchedView("ATLAS Clear", "\uE74D", "#10B981", LaunchAtlasTool("DriveClearPro.exe"));
                 case "StartupApp":
-                    LaunchAtlasTool("AtlasStartup.exe");
-                    return BuildToolLaunchedView("ATLAS Startup™", "\uE7E8", "#A78BFA");
+                    return BuildToolLaunchedView("ATLAS Startup™", "\uE7E8", "#A78BFA", LaunchAtlasTool("AtlasStartup.exe"));
                 case "AtlasPerformance":
-                    LaunchAtlasTool("AtlasPerformance.exe");
-                    return BuildToolLaunchedView("ATLAS Performance™", "\uE115", "#38BDF8");
+                    return BuildToolLaunchedView("ATLAS Performance™", "\uE115", "#38BDF8", LaunchAtlasTool("AtlasPerformance.exe"));
                 default:
                     if (_dashCache == null) { _dashCacheWasDark = _isDark; _dashCacheLang = _lang; _dashCache = BuildHubDashboard(); }
                     // reattach: UIElement มี Parent ได้ตัวเดียว → ถอดออกจาก parent เดิมก่อน
@@ -116,25 +112,26 @@ namespace AtlasGuardian
             }
         }
 
-        void LaunchAtlasTool(string exe)
+        bool LaunchAtlasTool(string exe)
         {
             try
             {
                 string dir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 string path = Path.Combine(dir, exe);
-                if (File.Exists(path)) Process.Start(path);
+                if (File.Exists(path)) { Process.Start(path); return true; }
                 else SetBottomStatus("Not found: " + exe);
             }
-            catch {}
+            catch (Exception ex) { SetBottomStatus(exe + ": " + ex.Message); }
+            return false;
         }
 
-        UIElement BuildToolLaunchedView(string name, string icon, string color)
+        UIElement BuildToolLaunchedView(string name, string icon, string color, bool launched)
         {
             var panel = new StackPanel { HorizontalAlignment = System.Windows.HorizontalAlignment.Center, VerticalAlignment = System.Windows.VerticalAlignment.Center, Margin = new Thickness(0, 80, 0, 0) };
             var ico = AtlasIcon(icon.ToString(), color, 48); ico.HorizontalAlignment = System.Windows.HorizontalAlignment.Center; ico.Margin = new Thickness(0,0,0,16);
             panel.Children.Add(ico);
             panel.Children.Add(new TextBlock { Text = name, FontSize = 22, FontWeight = FontWeights.Bold, Foreground = TxMain(), HorizontalAlignment = System.Windows.HorizontalAlignment.Center, Margin = new Thickness(0,0,0,6) });
-            panel.Children.Add(new TextBlock { Text = AtlasApp.T("Launched successfully — window is opening", "เปิดใช้งานแล้ว — หน้าต่างกำลังเปิด"), FontSize = 13, Foreground = TxSub(), HorizontalAlignment = System.Windows.HorizontalAlignment.Center });
+            panel.Children.Add(new TextBlock { Text = launched ? AtlasApp.T("Launched successfully — window is opening", "เปิดใช้งานแล้ว — หน้าต่างกำลังเปิด") : AtlasApp.T("Could not start it — see the status bar below", "เปิดไม่สำเร็จ — ดูสาเหตุที่แถบสถานะด้านล่าง"), FontSize = 13, Foreground = launched ? TxSub() : BD("#ef4444"), HorizontalAlignment = System.Windows.HorizontalAlignment.Center });
             var backBtn = AtlasBtn(AtlasApp.T("Back to Dashboard", "กลับหน้าหลัก"), "#0e7490", "#f1f5f9");
             backBtn.Margin = new Thickness(0, 20, 0, 0);
             backBtn.Click += (s,e) => NavigateTo("Dashboard");

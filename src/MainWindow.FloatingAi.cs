@@ -69,7 +69,7 @@ public partial class MainWindow : AtlasApp {
         var inputGrid = new Grid();
         _floatInputBox = new TextBox { Background=Brushes.Transparent, Foreground=TxMain(), BorderThickness=new Thickness(0),
             Padding=new Thickness(10,0,10,0), FontSize=12, VerticalContentAlignment=VerticalAlignment.Center };
-        _floatInputBox.KeyDown += (s, e) => { if (e.Key == Key.Return) SendFloatMessage(_floatInputBox.Text); };
+        _floatInputBox.KeyDown += (s, e) => { if (e.Key == Key.Return && _floatSendBtn.IsEnabled) SendFloatMessage(_floatInputBox.Text); };
         var phTb = new TextBlock { Text=T("Ask Guardian AI…","ถาม Guardian AI…"), Foreground=TxMuted(),
             FontSize=11, IsHitTestVisible=false, VerticalAlignment=VerticalAlignment.Center, Margin=new Thickness(12,0,0,0) };
         _floatInputBox.TextChanged += (s, e) => { phTb.Visibility = string.IsNullOrEmpty(_floatInputBox.Text)?Visibility.Visible:Visibility.Collapsed; };

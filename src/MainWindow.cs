@@ -398,7 +398,7 @@ namespace AtlasGuardian
                     btn.MouseEnter += delegate { btn.Background = Ba(_acolor, 68); };
                     btn.MouseLeave += delegate { btn.Background = Ba(_acolor, 40); };
                     btn.MouseLeftButtonUp += delegate {
-                        if (PluginConnected(_appId) || PluginInstalled(_exe)) LaunchAtlas(_exe);
+                        LaunchAtlas(_exe);
                     };
                     Grid.SetColumn(btn,2);
                     grid.Children.Add(btn);
@@ -496,8 +496,9 @@ namespace AtlasGuardian
             int s = json.IndexOf(k, StringComparison.Ordinal);
             if (s<0) return "";
             s+=k.Length;
-            int e = json.IndexOf('"',s);
-            return e>=0 ? json.Substring(s,e-s) : "";
+            int e = s;
+            while (e<json.Length && json[e]!='"') e += json[e]=='\\' ? 2 : 1;
+            return e<json.Length ? System.Text.RegularExpressions.Regex.Replace(json.Substring(s,e-s), @"\\(.)", "$1") : "";
         }
     }
 }

@@ -21,6 +21,7 @@ namespace AtlasPlatform
         static readonly object _lock = new object();
         static string _appId = "";
         static Dictionary<string, string> _memory = new Dictionary<string, string>();
+        static bool _memoryUnreadable;
 
         static string MemoryPath(string appId)
         {
@@ -37,18 +38,19 @@ namespace AtlasPlatform
                         mem[kv.Key] = kv.Value != null ? kv.Value.ToString() : "";
                 return mem;
             } catch { }
-            return new Dictionary<string, string>();
+            return null;
         }
 
         public static void Initialize(string appId)
         {
-            lock (_lock) { _appId = appId; _memory = Load(appId); }
+            lock (_lock) { _appId = appId; _memory = Load(appId); _memoryUnreadable = _memory == null; if (_memoryUnreadable) _memory = new Dictionary<string, string>(); }
         }
 
         public static void Remember(string key, string value)
         {
             lock (_lock) {
                 _memory[key] = value ?? "";
+                if (_memoryUnreadable) return;
                 try {
                     string path = MemoryPath(_appId);
                     Directory.CreateDirectory(Path.GetDirectoryName(path));
@@ -64,7 +66,7 @@ namespace AtlasPlatform
 
         public static string RecallFrom(string appId, string key)
         {
-            string v; return Load(appId).TryGetValue(key, out v) ? v : "";
+            string v; var mem = Load(appId); return mem != null && mem.TryGetValue(key, out v) ? v : "";
         }
 
         public static AtlasAiResult Ask(string key, string message, string context)

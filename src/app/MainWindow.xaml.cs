@@ -31,9 +31,9 @@ namespace AtlasGuardian
             {
                 if (action == "report") { SaveRepairReport(); return; }
                 if (action == "deepscan") { StartDeepScan(); return; }
-                if (action == "open:clear") { LaunchAtlasTool("DriveClearPro.exe"); SetBottomStatus(T("Opening ATLAS Clear™", "กำลังเปิด ATLAS Clear™")); return; }
-                if (action == "open:startup") { LaunchAtlasTool("AtlasStartup.exe"); SetBottomStatus(T("Opening ATLAS Startup™", "กำลังเปิด ATLAS Startup™")); return; }
-                if (action == "open:backup") { LaunchAtlasTool("AutoBackupPro.exe"); SetBottomStatus(T("Opening ATLAS Backup™", "กำลังเปิด ATLAS Backup™")); return; }
+                if (action == "open:clear") { if (LaunchAtlasTool("DriveClearPro.exe")) SetBottomStatus(T("Opening ATLAS Clear™", "กำลังเปิด ATLAS Clear™")); return; }
+                if (action == "open:startup") { if (LaunchAtlasTool("AtlasStartup.exe")) SetBottomStatus(T("Opening ATLAS Startup™", "กำลังเปิด ATLAS Startup™")); return; }
+                if (action == "open:backup") { if (LaunchAtlasTool("AutoBackupPro.exe")) SetBottomStatus(T("Opening ATLAS Backup™", "กำลังเปิด ATLAS Backup™")); return; }
 
                 string msg = GuardianDiag.RunAction(action);
                 if (!string.IsNullOrEmpty(msg)) SetBottomStatus(msg);

@@ -86,7 +86,7 @@ namespace AtlasGuardian
         }
 
         // Runs the diagnosis off the UI thread, then re-renders.
-        // Ignored while a run is already in progress.
+        // Ignored while a run is already in progress; a symptom picked meanwhile runs when it ends.
         private void RunDiagnostics()
         {
             if (_diagRunning) return;
@@ -113,6 +113,7 @@ namespace AtlasGuardian
                 Dispatcher.BeginInvoke((Action)(() =>
                 {
                     _diagRunning = false;
+                    if (symptom != _diagSymptom) { RunDiagnostics(); return; }
                     _diagReport = rep;
                     _diagWarnings = warnings;
                     _diagEvents = events;

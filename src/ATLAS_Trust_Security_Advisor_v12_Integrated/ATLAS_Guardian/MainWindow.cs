@@ -302,7 +302,7 @@ namespace AtlasGuardian
             p.Children.Add(AtlasPlatform.AtlasApp.AtlasMetricTile("Backup", h.DaysSinceBackup < 0 ? "ไม่เคย" : h.DaysSinceBackup + " วัน",
                 h.DaysSinceBackup > 7 || h.DaysSinceBackup < 0 ? "#ef4444" : "#22c55e", ""));
             p.Children.Add(AtlasPlatform.AtlasApp.AtlasMetricTile("Scan", h.DaysSinceScan < 0 ? "ไม่เคย" : h.DaysSinceScan + " วัน",
-                h.DaysSinceScan > 14 ? "#f59e0b" : "#22c55e", ""));
+                h.DaysSinceScan > 14 || h.DaysSinceScan < 0 ? "#f59e0b" : "#22c55e", ""));
             p.Children.Add(AtlasPlatform.AtlasApp.AtlasMetricTile("RAM", h.RamUsedPercent.ToString("F0") + "%",
                 h.RamUsedPercent > 80 ? "#f59e0b" : "#22c55e", "ใช้งานอยู่"));
             p.Children.Add(AtlasPlatform.AtlasApp.AtlasMetricTile("CPU", h.CpuUsagePercent + "%",
