@@ -387,7 +387,7 @@ namespace AtlasGuardian
                 // Action button
                 if (!comingSoon)
                 {
-                    var _exe = exe; var _appId = appId; var _acolor = acolor;
+                    var _exe = exe; var _acolor = acolor;
                     string btnText = running ? T("Open","เปิด") : installed ? T("Launch","เปิดใช้") : T("Install","ติดตั้ง");
                     var btn = new Border {
                         Background = Ba(_acolor, 40), BorderBrush = Ba(_acolor, 96),
