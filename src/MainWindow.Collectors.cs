@@ -264,18 +264,18 @@ namespace AtlasGuardian
             catch { }
             try
             {
-                var edgeTrack = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\Advanced");
-                if (edgeTrack != null && Convert.ToInt32(edgeTrack.GetValue("Start_TrackProgs", 1)) == 1)
+                var trackProgsKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\Advanced");
+                if (trackProgsKey != null && Convert.ToInt32(trackProgsKey.GetValue("Start_TrackProgs", 1)) == 1)
                     h.PrivacyScore -= 5;
-                edgeTrack?.Close();
+                trackProgsKey?.Close();
             }
             catch { }
             try
             {
-                var tipKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Policies\Microsoft\Windows\System");
-                if (tipKey != null && Convert.ToInt32(tipKey.GetValue("EnableActivityFeed", 1)) == 1)
+                var activityFeedKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Policies\Microsoft\Windows\System");
+                if (activityFeedKey != null && Convert.ToInt32(activityFeedKey.GetValue("EnableActivityFeed", 1)) == 1)
                     h.PrivacyScore -= 5;
-                tipKey?.Close();
+                activityFeedKey?.Close();
             }
             catch { }
             h.PrivacyScore = Math.Max(0, h.PrivacyScore);

@@ -12,12 +12,12 @@ namespace AtlasGuardian
         private UIElement BuildDashboardView()
         {
             var health = _health ?? SampleHealth();
-            var scrollPipeline = new ScrollViewer
+            var scroll = new ScrollViewer
             {
                 VerticalScrollBarVisibility = ScrollBarVisibility.Auto
             };
             var panel = new StackPanel { Margin = new Thickness(28, 24, 28, 28) };
-            scrollPipeline.Content = panel;
+            scroll.Content = panel;
 
             // ══════════════════════════════════════════
             // GREETING + STATUS ROW
@@ -233,10 +233,10 @@ namespace AtlasGuardian
             var coreIconTb   = AtlasPlatform.AtlasApp.AtlasIcon("\uE8D7", "#22c55e", 16);
             coreIconTb.Margin = new Thickness(0, 0, 8, 0);
             coreHeader.Children.Add(coreIconTb);
-            var coreTitOnly = new StackPanel();
-            coreTitOnly.Children.Add(new TextBlock { Text = "Guardian Core™", FontSize = 13, FontWeight = FontWeights.Bold, Foreground = Wx() });
-            coreTitOnly.Children.Add(new TextBlock { Text = T("Central AI — connected apps get commands from here", "AI กลาง — โปรแกรมที่เชื่อมต่อรับคำสั่งจากที่นี่"), FontSize = 10, Foreground = B("#475569") });
-            coreHeader.Children.Add(coreTitOnly);
+            var coreTitle = new StackPanel();
+            coreTitle.Children.Add(new TextBlock { Text = "Guardian Core™", FontSize = 13, FontWeight = FontWeights.Bold, Foreground = Wx() });
+            coreTitle.Children.Add(new TextBlock { Text = T("Central AI — connected apps get commands from here", "AI กลาง — โปรแกรมที่เชื่อมต่อรับคำสั่งจากที่นี่"), FontSize = 10, Foreground = B("#475569") });
+            coreHeader.Children.Add(coreTitle);
             var coreRightStack = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(0, 0, 0, 0), HorizontalAlignment = HorizontalAlignment.Right };
             coreRightStack.Children.Add(new Border { Width = 8, Height = 8, CornerRadius = new CornerRadius(4), Background = B("#22c55e"), VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(0,0,6,0) });
             coreRightStack.Children.Add(new TextBlock { Text = T("Active", "ทำงานอยู่"), FontSize = 10, FontWeight = FontWeights.SemiBold, Foreground = B("#22c55e"), VerticalAlignment = VerticalAlignment.Center });
@@ -256,7 +256,7 @@ namespace AtlasGuardian
             coreCard.Child = coreStack;
             panel.Children.Add(coreCard);
 
-            return scrollPipeline;
+            return scroll;
         }
 
         // ── Reusable: Dimensional status card ──────────────────────────────

@@ -170,9 +170,9 @@ namespace AtlasGuardian
             DiagCause lead = rep.Causes.Count > 0 ? rep.Causes[0] : null;
 
             // ---- the answer: lead cause + next step ----
-            var lead_card = Card();
-            lead_card.BorderBrush = lead != null ? BD(GuardianDiag.TierColor(lead.Tier)) : BgBdr();
-            lead_card.BorderThickness = new Thickness(1, 3, 1, 1);
+            var leadCard = Card();
+            leadCard.BorderBrush = lead != null ? BD(GuardianDiag.TierColor(lead.Tier)) : BgBdr();
+            leadCard.BorderThickness = new Thickness(1, 3, 1, 1);
             var lc = new StackPanel();
             lc.Children.Add(new TextBlock { Text = T("Most likely cause", "สาเหตุที่เป็นไปได้มากที่สุด"), FontSize = 11, FontWeight = FontWeights.Bold, Foreground = TxMuted(), Margin = new Thickness(0, 0, 0, 6) });
             if (lead != null)
@@ -191,8 +191,8 @@ namespace AtlasGuardian
                 nextStepCard.Child = ns;
                 lc.Children.Add(nextStepCard);
             }
-            lead_card.Child = lc;
-            _diagResults.Children.Add(lead_card);
+            leadCard.Child = lc;
+            _diagResults.Children.Add(leadCard);
 
             // ---- Guardian Early Warning (before it breaks) ----
             if (_diagWarnings != null && _diagWarnings.Count > 0)

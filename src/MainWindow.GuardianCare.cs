@@ -357,12 +357,12 @@ namespace AtlasGuardian
         {
             if (_aiWin == null || !_aiWin.IsLoaded)
             {
-                string ks2 = _atlasKey ?? "";
+                string key = _atlasKey ?? "";
                 _aiWin = new AtlasAiWindow(
-                    delegate(string _m, string _c)
+                    delegate(string message, string context)
                     {
-                        var _r = AtlasAI.Ask(ks2, _m, _c);
-                        return new AiChatReply { Success = _r.Success, Reply = _r.Reply, CreditsLeft = _r.CreditsLeft, Error = _r.Error };
+                        var result = AtlasAI.Ask(key, message, context);
+                        return new AiChatReply { Success = result.Success, Reply = result.Reply, CreditsLeft = result.CreditsLeft, Error = result.Error };
                     },
                     _atlasResult != null ? _atlasResult.AiCredits : 0,
                     delegate { return BuildAiContext(); },

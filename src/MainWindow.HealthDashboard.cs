@@ -123,17 +123,17 @@ namespace AtlasGuardian
         }
 
         // ทำแถบ: พื้นเทา + แท่งสี ตามระดับ "ดี"
-        private void FillHubBar(Grid barOuter, int mPct, string mClr)
+        private void FillHubBar(Grid barOuter, int pct, string color)
         {
             if (barOuter == null) return;
-            mPct = Math.Max(0, Math.Min(100, mPct));
+            pct = Math.Max(0, Math.Min(100, pct));
             barOuter.Children.Clear();
             barOuter.Children.Add(new Border { Background = BD(_isDark ? "#1e293b" : "#E7ECF4"), CornerRadius = new CornerRadius(3) });
-            if (mPct <= 0) return;
+            if (pct <= 0) return;
             Grid inner = new Grid();
-            inner.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(mPct, GridUnitType.Star) });
-            inner.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(100 - mPct, GridUnitType.Star) });
-            Border fill = new Border { Background = BD(mClr), CornerRadius = new CornerRadius(3) };
+            inner.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(pct, GridUnitType.Star) });
+            inner.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(100 - pct, GridUnitType.Star) });
+            Border fill = new Border { Background = BD(color), CornerRadius = new CornerRadius(3) };
             Grid.SetColumn(fill, 0);
             inner.Children.Add(fill);
             barOuter.Children.Add(inner);
@@ -145,21 +145,21 @@ namespace AtlasGuardian
             if (h == null) return;
             try
             {
-                string hc = HealthTierColor(h.DigitalScore);
+                string tierColor = HealthTierColor(h.DigitalScore);
                 if (_hubScoreTb != null) _hubScoreTb.Text = "" + h.DigitalScore;
-                if (_hubTierTb != null) { _hubTierTb.Text = HealthTierName(h.DigitalScore); _hubTierTb.Foreground = BD(hc); }
-                if (_hubRing != null) _hubRing.BorderBrush = BD(hc);
+                if (_hubTierTb != null) { _hubTierTb.Text = HealthTierName(h.DigitalScore); _hubTierTb.Foreground = BD(tierColor); }
+                if (_hubRing != null) _hubRing.BorderBrush = BD(tierColor);
                 if (_hubMetVal == null) return;
                 SystemSnapshot sp = _perfSnap;
                 int liveCpu = (sp != null) ? sp.CpuPercent : h.CpuUsagePercent;
                 int liveRam = (sp != null) ? sp.RamUsedPercent : (int)h.RamUsedPercent;
                 // สีแถบของแต่ละมิติ
-                string[] mClr = { "#3B82F6", "#10B981", "#EF4444", "#F59E0B", "#8B5CF6" };
-                for (int i = 0; i < _hubMetVal.Length && i < mClr.Length; i++)
+                string[] barColors = { "#3B82F6", "#10B981", "#EF4444", "#F59E0B", "#8B5CF6" };
+                for (int i = 0; i < _hubMetVal.Length && i < barColors.Length; i++)
                 {
                     if (_hubMetVal[i] != null) _hubMetVal[i].Text = HubMetVal(h, i, liveCpu, liveRam);
                     if (_hubMetSub[i] != null) _hubMetSub[i].Text = HubMetSub(h, i);
-                    FillHubBar(_hubMetBar[i], HubMetPct(h, i, liveCpu, liveRam), mClr[i]);
+                    FillHubBar(_hubMetBar[i], HubMetPct(h, i, liveCpu, liveRam), barColors[i]);
                 }
             }
             catch { }

@@ -21,8 +21,8 @@ namespace AtlasGuardian
             var w = new System.Windows.Controls.StackPanel { Margin = new System.Windows.Thickness(24, 20, 20, 24) };
 
             // ── Personal signature greeting ──
-                        int hr0 = System.DateTime.Now.Hour;
-            string greetTime = hr0 < 12 ? T("Good Morning", "สวัสดีตอนเช้า") : hr0 < 17 ? T("Good Afternoon", "สวัสดีตอนบ่าย") : T("Good Evening", "สวัสดีตอนเย็น");
+            int hour = System.DateTime.Now.Hour;
+            string greetTime = hour < 12 ? T("Good Morning", "สวัสดีตอนเช้า") : hour < 17 ? T("Good Afternoon", "สวัสดีตอนบ่าย") : T("Good Evening", "สวัสดีตอนเย็น");
             var heroGreeting = new System.Windows.Controls.StackPanel { Margin = new System.Windows.Thickness(0, 0, 0, 18) };
             heroGreeting.Children.Add(new System.Windows.Controls.TextBlock
             {
@@ -190,7 +190,7 @@ namespace AtlasGuardian
             _hubMetVal = new System.Windows.Controls.TextBlock[metrics.Length];
             _hubMetSub = new System.Windows.Controls.TextBlock[metrics.Length];
             _hubMetBar = new System.Windows.Controls.Grid[metrics.Length];
-            int qi2 = 0;
+            int tileIndex = 0;
             foreach (var m in metrics)
             {
                 int plainPct = System.Math.Max(0, System.Math.Min(100, m.Pct));
@@ -201,9 +201,9 @@ namespace AtlasGuardian
                     Effect = new System.Windows.Media.Effects.DropShadowEffect { ShadowDepth = 0, BlurRadius = 10, Opacity = 0.06, Color = System.Windows.Media.Colors.Black }
                 };
                 var qsInner = new System.Windows.Controls.StackPanel();
-                var iconChip = new System.Windows.Media.Color();
-                iconChip = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(m.Color);
-                var iconBox = new System.Windows.Controls.Border { Width = 36, Height = 36, CornerRadius = new System.Windows.CornerRadius(10), Background = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromArgb(22, iconChip.R, iconChip.G, iconChip.B)), Margin = new System.Windows.Thickness(0, 0, 0, 8) };
+                var iconColor = new System.Windows.Media.Color();
+                iconColor = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(m.Color);
+                var iconBox = new System.Windows.Controls.Border { Width = 36, Height = 36, CornerRadius = new System.Windows.CornerRadius(10), Background = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromArgb(22, iconColor.R, iconColor.G, iconColor.B)), Margin = new System.Windows.Thickness(0, 0, 0, 8) };
                 iconBox.Child = AtlasIcon(m.Icon, m.Color, 16);
                 qsInner.Children.Add(iconBox);
                 qsInner.Children.Add(new System.Windows.Controls.TextBlock { Text = m.Label, FontSize = 10, Foreground = TxSub(), FontWeight = System.Windows.FontWeights.SemiBold, Margin = new System.Windows.Thickness(0, 0, 0, 2) });
@@ -215,13 +215,13 @@ namespace AtlasGuardian
                 var bar = new System.Windows.Controls.Grid { Height = 5, Margin = new System.Windows.Thickness(0, 0, 0, 2) };
                 FillHubBar(bar, plainPct, m.Color);
                 qsInner.Children.Add(bar);
-                _hubMetVal[qi2] = tileVal;
-                _hubMetSub[qi2] = tileSub;
-                _hubMetBar[qi2] = bar;
+                _hubMetVal[tileIndex] = tileVal;
+                _hubMetSub[tileIndex] = tileSub;
+                _hubMetBar[tileIndex] = bar;
                 tileBorder.Child = qsInner;
-                System.Windows.Controls.Grid.SetColumn(tileBorder, qi2 * 2);
+                System.Windows.Controls.Grid.SetColumn(tileBorder, tileIndex * 2);
                 qsRow.Children.Add(tileBorder);
-                qi2++;
+                tileIndex++;
             }
             w.Children.Add(qsRow);
 
@@ -343,10 +343,10 @@ namespace AtlasGuardian
                     Padding = new System.Windows.Thickness(14, 12, 14, 12), Margin = new System.Windows.Thickness(0, 0, 14, 10),
                     MinWidth = 245, Cursor = System.Windows.Input.Cursors.Hand
                 };
-                var goalGrid2 = new System.Windows.Controls.Grid();
-                goalGrid2.ColumnDefinitions.Add(new System.Windows.Controls.ColumnDefinition { Width = System.Windows.GridLength.Auto });
-                goalGrid2.ColumnDefinitions.Add(new System.Windows.Controls.ColumnDefinition { Width = System.Windows.GridLength.Auto });
-                goalGrid2.ColumnDefinitions.Add(new System.Windows.Controls.ColumnDefinition { Width = new System.Windows.GridLength(1, System.Windows.GridUnitType.Star) });
+                var goalItemGrid = new System.Windows.Controls.Grid();
+                goalItemGrid.ColumnDefinitions.Add(new System.Windows.Controls.ColumnDefinition { Width = System.Windows.GridLength.Auto });
+                goalItemGrid.ColumnDefinitions.Add(new System.Windows.Controls.ColumnDefinition { Width = System.Windows.GridLength.Auto });
+                goalItemGrid.ColumnDefinitions.Add(new System.Windows.Controls.ColumnDefinition { Width = new System.Windows.GridLength(1, System.Windows.GridUnitType.Star) });
                 // Checkbox
                 var checkBox = new System.Windows.Controls.Border
                 {
@@ -356,7 +356,7 @@ namespace AtlasGuardian
                     Margin = new System.Windows.Thickness(0, 0, 12, 0), VerticalAlignment = System.Windows.VerticalAlignment.Center
                 };
                 checkBox.Child = AtlasIcon(g.Done ? "\uE73E" : "\uE70D", g.Done ? "#22c55e" : "#64748b", 12);
-                goalGrid2.Children.Add(checkBox);
+                goalItemGrid.Children.Add(checkBox);
                 // Icon
                 var goalIcon = new System.Windows.Controls.Border
                 {
@@ -367,7 +367,7 @@ namespace AtlasGuardian
                 var gIcon = AtlasIcon(g.Icon, g.Done ? "#22c55e" : g.Color, 18);
                 goalIcon.Child = gIcon;
                 System.Windows.Controls.Grid.SetColumn(goalIcon, 1);
-                goalGrid2.Children.Add(goalIcon);
+                goalItemGrid.Children.Add(goalIcon);
                 // Content
                 var goalContent = new System.Windows.Controls.StackPanel { VerticalAlignment = System.Windows.VerticalAlignment.Center };
                 goalContent.Children.Add(new System.Windows.Controls.TextBlock
@@ -380,8 +380,8 @@ namespace AtlasGuardian
                     TextWrapping = System.Windows.TextWrapping.Wrap, Margin = new System.Windows.Thickness(0, 2, 0, 0)
                 });
                 System.Windows.Controls.Grid.SetColumn(goalContent, 2);
-                goalGrid2.Children.Add(goalContent);
-                goalItem.Child = goalGrid2;
+                goalItemGrid.Children.Add(goalContent);
+                goalItem.Child = goalItemGrid;
                 goalItem.MouseLeftButtonUp += (s, e) => NavigateTo(g0.NavTarget);
                 goalGrid.Children.Add(goalItem);
             }
@@ -418,9 +418,9 @@ namespace AtlasGuardian
                     Effect = new System.Windows.Media.Effects.DropShadowEffect { ShadowDepth = 0, BlurRadius = 8, Opacity = 0.05, Color = System.Windows.Media.Colors.Black }
                 };
                 var actStack = new System.Windows.Controls.StackPanel();
-                var actDot = new System.Windows.Media.Color();
-                actDot = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(a.Color);
-                var actIcon = new System.Windows.Controls.Border { Width = 34, Height = 34, CornerRadius = new System.Windows.CornerRadius(10), Background = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromArgb(22, actDot.R, actDot.G, actDot.B)), Margin = new System.Windows.Thickness(0, 0, 0, 8) };
+                var actColor = new System.Windows.Media.Color();
+                actColor = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(a.Color);
+                var actIcon = new System.Windows.Controls.Border { Width = 34, Height = 34, CornerRadius = new System.Windows.CornerRadius(10), Background = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromArgb(22, actColor.R, actColor.G, actColor.B)), Margin = new System.Windows.Thickness(0, 0, 0, 8) };
                 actIcon.Child = AtlasIcon(a.Icon, a.Color, 15);
                 actStack.Children.Add(actIcon);
                 actStack.Children.Add(new System.Windows.Controls.TextBlock { Text = a.Label, FontSize = 12, FontWeight = System.Windows.FontWeights.SemiBold, Foreground = TxMain(), Margin = new System.Windows.Thickness(0, 0, 0, 2) });
@@ -500,12 +500,12 @@ namespace AtlasGuardian
             // Up to two suggestions built from the current health snapshot.
             var aiSugItems = BuildAiSuggestions(sh);
             int aiSugCount = System.Math.Min(aiSugItems.Count, 2);
-            for (int i2 = 0; i2 < aiSugCount; i2++)
+            for (int i = 0; i < aiSugCount; i++)
             {
-                var sg = aiSugItems[i2];
+                var sg = aiSugItems[i];
                 string captNav = sg[2];
                 var aiSugRow = new System.Windows.Controls.StackPanel();
-                aiSugRow.Margin = new System.Windows.Thickness(0, 0, 0, i2 < aiSugCount - 1 ? 10 : 0);
+                aiSugRow.Margin = new System.Windows.Thickness(0, 0, 0, i < aiSugCount - 1 ? 10 : 0);
                 aiSugRow.Children.Add(new System.Windows.Controls.TextBlock { Text = sg[0], FontSize = 11, Foreground = System.Windows.Media.Brushes.White, TextWrapping = System.Windows.TextWrapping.Wrap, LineHeight = 17, Margin = new System.Windows.Thickness(0, 0, 0, 6) });
                 var aiSugBtn = new System.Windows.Controls.Button
                 {
@@ -519,7 +519,7 @@ namespace AtlasGuardian
                 aiSugBtn.Click += (s, e) => NavigateTo(captNav);
                 aiSugRow.Children.Add(aiSugBtn);
                 aiSugInner.Children.Add(aiSugRow);
-                if (i2 < aiSugCount - 1) aiSugInner.Children.Add(new System.Windows.Controls.Border { Height = 1, Background = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromArgb(40, 255, 255, 255)), Margin = new System.Windows.Thickness(0, 0, 0, 10) });
+                if (i < aiSugCount - 1) aiSugInner.Children.Add(new System.Windows.Controls.Border { Height = 1, Background = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromArgb(40, 255, 255, 255)), Margin = new System.Windows.Thickness(0, 0, 0, 10) });
             }
             aiSugBorder.Child = aiSugInner;
             System.Windows.Controls.Grid.SetColumn(aiSugBorder, 2);

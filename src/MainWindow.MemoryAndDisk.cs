@@ -95,7 +95,7 @@ namespace AtlasGuardian
 
                     var barBg = new Border { Background = B("#1e3a5f"), Height = 8, CornerRadius = new CornerRadius(4) };
                     var barFg = new Border { Background = B(pctColor), Height = 8, CornerRadius = new CornerRadius(4), HorizontalAlignment = HorizontalAlignment.Left };
-                    barBg.SizeChanged += (param0, param1) => barFg.Width = barBg.ActualWidth * usedPct / 100;
+                    barBg.SizeChanged += (_, __) => barFg.Width = barBg.ActualWidth * usedPct / 100;
                     barBg.Child = barFg;
                     driveStack.Children.Add(barBg);
                     driveStack.Children.Add(new TextBlock { Text = AtlasPlatform.AtlasApp.T("Free: ", "ว่าง: ") + Sz(freeMB) + "  ·  " + AtlasPlatform.AtlasApp.T("Total: ", "รวม: ") + totalGB + " GB", Foreground = TxSub(), FontSize = 11, Margin = new Thickness(0, 6, 0, 0) });
@@ -166,7 +166,7 @@ namespace AtlasGuardian
             stack.Children.Add(icn);
             stack.Children.Add(new TextBlock { Text = label, Foreground = B(color), FontSize = 12, FontWeight = FontWeights.SemiBold, VerticalAlignment = VerticalAlignment.Center });
             border.Child = stack;
-            border.MouseLeftButtonUp += (param0, param1) => { if (act != null) act(); };
+            border.MouseLeftButtonUp += (_, __) => { if (act != null) act(); };
             return border;
         }
 
@@ -206,7 +206,7 @@ namespace AtlasGuardian
                 var barBg = new Border { Background = B("#1e3a5f"), Height = 4, CornerRadius = new CornerRadius(2), Margin = new Thickness(0, 4, 0, 0) };
                 var barFg = new Border { Background = B(bc), Height = 4, CornerRadius = new CornerRadius(2), HorizontalAlignment = HorizontalAlignment.Left };
                 double pctLocal = pct;
-                barBg.SizeChanged += (param0, param1) => barFg.Width = barBg.ActualWidth * pctLocal;
+                barBg.SizeChanged += (_, __) => barFg.Width = barBg.ActualWidth * pctLocal;
                 barBg.Child = barFg;
                 left.Children.Add(barBg);
                 rg.Children.Add(left);

@@ -9,7 +9,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using WinFormsForeDlg = System.Windows.Forms.FolderBrowserDialog;
 
 namespace AtlasGuardian
 {

@@ -156,8 +156,8 @@ namespace AtlasGuardian
                     @"SOFTWARE\Classes\AppUserModelId\" + _aumId))
                 {
                     key.SetValue("DisplayName", "ATLAS Guardian™");
-                    string dir2 = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
-                    string icoPath = Path.Combine(dir2, "AtlasGuardian.ico");
+                    string dir = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+                    string icoPath = Path.Combine(dir, "AtlasGuardian.ico");
                     if (File.Exists(icoPath)) key.SetValue("IconUri", icoPath);
                 }
             }
@@ -247,8 +247,8 @@ namespace AtlasGuardian
                     } catch { }
                 }
             } catch { }
-            string programData = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-            candidates.Add(Path.Combine(programData, "ATLAS", exe));
+            string localAppData = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+            candidates.Add(Path.Combine(localAppData, "ATLAS", exe));
             candidates.Add(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), exe));
 
             foreach (string candidate in candidates) {
