@@ -60,11 +60,10 @@ public partial class MainWindow : AtlasApp {
                         T("Why is it slow?","ทำไมเครื่องช้า?"), T("Backup frequency?","ควรสำรองบ่อยแค่ไหน?"),
                         T("What can I delete?","ไฟล์ไหนลบได้?"), T("Optimize settings?","แนะนำการตั้งค่า?") };
         foreach (var q in qs) {
-            string captQ = q;
             var qb = new Button { Content=q, Height=24, Padding=new Thickness(8,0,8,0),
                 Background=BD(_isDark?"#1e293b":"#F1F5F9"), BorderBrush=BD(_isDark?"#334155":"#E2E8F0"), BorderThickness=new Thickness(1),
                 Foreground=TxSub(), FontSize=11, Template=BtnTemplate(), Cursor=Cursors.Hand, Margin=new Thickness(0,0,4,4) };
-            qb.Click += (s2,ev) => SendEmbeddedMessage(captQ);
+            qb.Click += (s2,ev) => SendEmbeddedMessage(q);
             quickPrompts.Children.Add(qb);
         }
         var qh = new Border { Background=BgCard(), BorderBrush=BgBdr(), BorderThickness=new Thickness(0,1,0,0), Padding=new Thickness(0,4,0,0), Child=quickPrompts };

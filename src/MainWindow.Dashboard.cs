@@ -196,8 +196,7 @@ namespace AtlasGuardian
                 btn.Child = inner;
                 btn.MouseEnter += (s, e) => { btn.Background = AtlasPlatform.AtlasApp.Ba(color, 56); btn.BorderBrush = AtlasPlatform.AtlasApp.B(color); };
                 btn.MouseLeave += (s, e) => { btn.Background = AtlasPlatform.AtlasApp.Ba(color, 32); btn.BorderBrush = AtlasPlatform.AtlasApp.Ba(color, 85); };
-                var captAct = act;
-                btn.MouseLeftButtonUp += (s, e) => captAct();
+                btn.MouseLeftButtonUp += (s, e) => act();
                 qRow.Children.Add(btn);
             };
 

@@ -86,7 +86,7 @@ namespace AtlasGuardian
                 sb.Append("\nMonitor Health: " + (_perfSnap.HealthLabel ?? "Good"));
             }
             // Add connected app summaries
-            var snapshot = new List<ConnectedApp>();
+            List<ConnectedApp> snapshot;
             lock (_appsLock) { snapshot = new List<ConnectedApp>(_connectedApps.Values); }
             if (snapshot.Count > 0)
             {

@@ -201,8 +201,7 @@ namespace AtlasGuardian
                     Effect = new System.Windows.Media.Effects.DropShadowEffect { ShadowDepth = 0, BlurRadius = 10, Opacity = 0.06, Color = System.Windows.Media.Colors.Black }
                 };
                 var qsInner = new System.Windows.Controls.StackPanel();
-                var iconColor = new System.Windows.Media.Color();
-                iconColor = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(m.Color);
+                var iconColor = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(m.Color);
                 var iconBox = new System.Windows.Controls.Border { Width = 36, Height = 36, CornerRadius = new System.Windows.CornerRadius(10), Background = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromArgb(22, iconColor.R, iconColor.G, iconColor.B)), Margin = new System.Windows.Thickness(0, 0, 0, 8) };
                 iconBox.Child = AtlasIcon(m.Icon, m.Color, 16);
                 qsInner.Children.Add(iconBox);
@@ -334,7 +333,6 @@ namespace AtlasGuardian
             var goalGrid = new System.Windows.Controls.WrapPanel { Orientation = System.Windows.Controls.Orientation.Horizontal };
             foreach (var g in goals)
             {
-                var g0 = g;
                 var goalItem = new System.Windows.Controls.Border
                 {
                     Background = BD(_isDark ? "#0b1220" : "#F8FAFC"),
@@ -382,7 +380,7 @@ namespace AtlasGuardian
                 System.Windows.Controls.Grid.SetColumn(goalContent, 2);
                 goalItemGrid.Children.Add(goalContent);
                 goalItem.Child = goalItemGrid;
-                goalItem.MouseLeftButtonUp += (s, e) => NavigateTo(g0.NavTarget);
+                goalItem.MouseLeftButtonUp += (s, e) => NavigateTo(g.NavTarget);
                 goalGrid.Children.Add(goalItem);
             }
             goalStack.Children.Add(goalGrid);
@@ -418,19 +416,17 @@ namespace AtlasGuardian
                     Effect = new System.Windows.Media.Effects.DropShadowEffect { ShadowDepth = 0, BlurRadius = 8, Opacity = 0.05, Color = System.Windows.Media.Colors.Black }
                 };
                 var actStack = new System.Windows.Controls.StackPanel();
-                var actColor = new System.Windows.Media.Color();
-                actColor = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(a.Color);
+                var actColor = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(a.Color);
                 var actIcon = new System.Windows.Controls.Border { Width = 34, Height = 34, CornerRadius = new System.Windows.CornerRadius(10), Background = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromArgb(22, actColor.R, actColor.G, actColor.B)), Margin = new System.Windows.Thickness(0, 0, 0, 8) };
                 actIcon.Child = AtlasIcon(a.Icon, a.Color, 15);
                 actStack.Children.Add(actIcon);
                 actStack.Children.Add(new System.Windows.Controls.TextBlock { Text = a.Label, FontSize = 12, FontWeight = System.Windows.FontWeights.SemiBold, Foreground = TxMain(), Margin = new System.Windows.Thickness(0, 0, 0, 2) });
                 actStack.Children.Add(new System.Windows.Controls.TextBlock { Text = a.Sub, FontSize = 10, Foreground = TxMuted() });
                 actBtn.Child = actStack;
-                var aNav = a.Nav;
                 actBtn.MouseEnter += (s, e) => actBtn.BorderBrush = BD("#3B82F6");
                 actBtn.MouseLeave += (s, e) => actBtn.BorderBrush = BgBdr();
                 actBtn.MouseLeftButtonUp += (ss, ee) => {
-                    if (aNav == "DailyBrief") OpenDailyBrief(true); else NavigateTo(aNav);
+                    if (a.Nav == "DailyBrief") OpenDailyBrief(true); else NavigateTo(a.Nav);
                 };
                 actionsRow.Children.Add(actBtn);
             }
@@ -503,7 +499,6 @@ namespace AtlasGuardian
             for (int i = 0; i < aiSugCount; i++)
             {
                 var sg = aiSugItems[i];
-                string captNav = sg[2];
                 var aiSugRow = new System.Windows.Controls.StackPanel();
                 aiSugRow.Margin = new System.Windows.Thickness(0, 0, 0, i < aiSugCount - 1 ? 10 : 0);
                 aiSugRow.Children.Add(new System.Windows.Controls.TextBlock { Text = sg[0], FontSize = 11, Foreground = System.Windows.Media.Brushes.White, TextWrapping = System.Windows.TextWrapping.Wrap, LineHeight = 17, Margin = new System.Windows.Thickness(0, 0, 0, 6) });
@@ -516,7 +511,7 @@ namespace AtlasGuardian
                     Template = BtnTemplate(), Cursor = System.Windows.Input.Cursors.Hand,
                     HorizontalAlignment = System.Windows.HorizontalAlignment.Left
                 };
-                aiSugBtn.Click += (s, e) => NavigateTo(captNav);
+                aiSugBtn.Click += (s, e) => NavigateTo(sg[2]);
                 aiSugRow.Children.Add(aiSugBtn);
                 aiSugInner.Children.Add(aiSugRow);
                 if (i < aiSugCount - 1) aiSugInner.Children.Add(new System.Windows.Controls.Border { Height = 1, Background = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromArgb(40, 255, 255, 255)), Margin = new System.Windows.Thickness(0, 0, 0, 10) });

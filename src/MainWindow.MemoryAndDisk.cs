@@ -205,8 +205,7 @@ namespace AtlasGuardian
                 string bc = p.MemMB > 1500 ? "#ef4444" : p.MemMB > 500 ? "#f59e0b" : "#22c55e";
                 var barBg = new Border { Background = B("#1e3a5f"), Height = 4, CornerRadius = new CornerRadius(2), Margin = new Thickness(0, 4, 0, 0) };
                 var barFg = new Border { Background = B(bc), Height = 4, CornerRadius = new CornerRadius(2), HorizontalAlignment = HorizontalAlignment.Left };
-                double pctLocal = pct;
-                barBg.SizeChanged += (_, __) => barFg.Width = barBg.ActualWidth * pctLocal;
+                barBg.SizeChanged += (_, __) => barFg.Width = barBg.ActualWidth * pct;
                 barBg.Child = barFg;
                 left.Children.Add(barBg);
                 rg.Children.Add(left);

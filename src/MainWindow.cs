@@ -158,8 +158,7 @@ namespace AtlasGuardian
                         PipeTransmissionMode.Byte,
                         PipeOptions.Asynchronous);
                     pipe.WaitForConnection();
-                    var captured = pipe;
-                    var t = new Thread(() => HandleAppClient(captured)) { IsBackground = true };
+                    var t = new Thread(() => HandleAppClient(pipe)) { IsBackground = true };
                     t.Start();
                 }
                 catch
@@ -387,18 +386,17 @@ namespace AtlasGuardian
                 // Action button
                 if (!comingSoon)
                 {
-                    var _exe = exe; var _acolor = acolor;
                     string btnText = running ? T("Open","เปิด") : installed ? T("Launch","เปิดใช้") : T("Install","ติดตั้ง");
                     var btn = new Border {
-                        Background = Ba(_acolor, 40), BorderBrush = Ba(_acolor, 96),
+                        Background = Ba(acolor, 40), BorderBrush = Ba(acolor, 96),
                         BorderThickness = new Thickness(1), CornerRadius = new CornerRadius(8),
                         Padding = new Thickness(14, 7, 14, 7), VerticalAlignment = VerticalAlignment.Center, Cursor = Cursors.Hand,
                     };
-                    btn.Child = new TextBlock { Text = btnText, FontSize = 11, FontWeight = FontWeights.SemiBold, Foreground = B(_acolor) };
-                    btn.MouseEnter += delegate { btn.Background = Ba(_acolor, 68); };
-                    btn.MouseLeave += delegate { btn.Background = Ba(_acolor, 40); };
+                    btn.Child = new TextBlock { Text = btnText, FontSize = 11, FontWeight = FontWeights.SemiBold, Foreground = B(acolor) };
+                    btn.MouseEnter += delegate { btn.Background = Ba(acolor, 68); };
+                    btn.MouseLeave += delegate { btn.Background = Ba(acolor, 40); };
                     btn.MouseLeftButtonUp += delegate {
-                        LaunchAtlas(_exe);
+                        LaunchAtlas(exe);
                     };
                     Grid.SetColumn(btn,2);
                     grid.Children.Add(btn);
