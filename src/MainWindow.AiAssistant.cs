@@ -192,9 +192,9 @@ public partial class MainWindow : AtlasApp {
         if (_embChatScroll != null) _embChatScroll.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Loaded, (Action)(() => _embChatScroll.ScrollToEnd()));
 
         string ctx = BuildAiContext();
-        string ks = _atlasKey;
+        string key = _atlasKey;
         System.Threading.ThreadPool.QueueUserWorkItem(delegate {
-            AtlasAiResult result = AskGuardianAi(ks, msg, ctx);
+            AtlasAiResult result = AskGuardianAi(key, msg, ctx);
             Dispatcher.BeginInvoke(new Action(() => {
                 if (_embChatPanel != null) _embChatPanel.Children.Remove(thinkBubble);
                 if (result.Success) {

@@ -136,9 +136,9 @@ public partial class MainWindow : AtlasApp {
         var thinkBubble = AppendFloatChat(false, "...");
 
         string ctx = BuildAiContext();
-        string ks = _atlasKey;
+        string key = _atlasKey;
         System.Threading.ThreadPool.QueueUserWorkItem(delegate {
-            AtlasAiResult result = AskGuardianAi(ks, msg, ctx);
+            AtlasAiResult result = AskGuardianAi(key, msg, ctx);
             Dispatcher.BeginInvoke(new Action(() => {
                 _floatChatPanel.Children.Remove(thinkBubble);
                 string reply = result.Success ? result.Reply : BuildLocalGuardianAiReply(msg, result.Error);
