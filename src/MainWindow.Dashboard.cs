@@ -55,7 +55,7 @@ namespace AtlasGuardian
                 VerticalAlignment = VerticalAlignment.Top
             };
             var deviceInner = new StackPanel { Orientation = Orientation.Horizontal };
-            var deviceIconTb = AtlasPlatform.AtlasApp.AtlasIcon("\uE7EF", null, 13);
+            var deviceIconTb = AtlasIcon("\uE7EF", null, 13);
             deviceIconTb.Margin = new Thickness(0, 0, 6, 0);
             deviceInner.Children.Add(deviceIconTb);
             deviceInner.Children.Add(new TextBlock
@@ -122,7 +122,7 @@ namespace AtlasGuardian
             Grid.SetColumn(heroTextPanel, 1);
             heroGrid.Children.Add(heroTextPanel);
 
-            var dailyBriefBtn = AtlasPlatform.AtlasApp.AtlasBtn(T("Daily Brief", "Daily Brief"), "#1e3a5f", "#f1f5f9");
+            var dailyBriefBtn = AtlasBtn(T("Daily Brief", "Daily Brief"), "#1e3a5f", "#f1f5f9");
             dailyBriefBtn.Click += (s, e) => OpenDailyBrief(true);
             dailyBriefBtn.VerticalAlignment = VerticalAlignment.Center;
             Grid.SetColumn(dailyBriefBtn, 2);
@@ -134,7 +134,7 @@ namespace AtlasGuardian
             // ══════════════════════════════════════════
             // DIGITAL HEALTH SECTION
             // ══════════════════════════════════════════
-            panel.Children.Add(AtlasPlatform.AtlasApp.AtlasSectionTitle(T("DIGITAL HEALTH", "DIGITAL HEALTH")));
+            panel.Children.Add(AtlasSectionTitle(T("DIGITAL HEALTH", "DIGITAL HEALTH")));
 
             var scoreGrid = new Grid { Margin = new Thickness(0, 0, 0, 16) };
             for (int c = 0; c < 5; c++)
@@ -162,19 +162,19 @@ namespace AtlasGuardian
             // ══════════════════════════════════════════
             // SYSTEM METRICS
             // ══════════════════════════════════════════
-            panel.Children.Add(AtlasPlatform.AtlasApp.AtlasSectionTitle(T("SYSTEM METRICS", "SYSTEM METRICS")));
+            panel.Children.Add(AtlasSectionTitle(T("SYSTEM METRICS", "SYSTEM METRICS")));
 
             _dashMetrics = new WrapPanel();
             FillMetrics(_dashMetrics, health);
             panel.Children.Add(_dashMetrics);
 
-            panel.Children.Add(AtlasPlatform.AtlasApp.AtlasSectionTitle(T("AI CLEANUP TODAY", "AI แนะนำล้างวันนี้")));
+            panel.Children.Add(AtlasSectionTitle(T("AI CLEANUP TODAY", "AI แนะนำล้างวันนี้")));
             panel.Children.Add(BuildCleanupRecommendCard(health));
 
             // ══════════════════════════════════════════
             // QUICK ACTIONS
             // ══════════════════════════════════════════
-            panel.Children.Add(AtlasPlatform.AtlasApp.AtlasSectionTitle(T("QUICK ACTIONS", "QUICK ACTIONS")));
+            panel.Children.Add(AtlasSectionTitle(T("QUICK ACTIONS", "QUICK ACTIONS")));
 
             var qRow = new WrapPanel { Margin = new Thickness(0, 0, 0, 20), Orientation = Orientation.Horizontal };
 
@@ -182,8 +182,8 @@ namespace AtlasGuardian
             {
                 var btn = new Border
                 {
-                    Background      = AtlasPlatform.AtlasApp.Ba(color, 32),
-                    BorderBrush     = AtlasPlatform.AtlasApp.Ba(color, 85),
+                    Background      = Ba(color, 32),
+                    BorderBrush     = Ba(color, 85),
                     BorderThickness = new Thickness(1),
                     CornerRadius    = new CornerRadius(10),
                     Padding         = new Thickness(16, 10, 16, 10),
@@ -191,11 +191,11 @@ namespace AtlasGuardian
                     Cursor          = Cursors.Hand
                 };
                 var inner = new StackPanel { Orientation = Orientation.Horizontal };
-                inner.Children.Add(new TextBlock { Text = icon, FontFamily = new System.Windows.Media.FontFamily("Segoe MDL2 Assets"), FontSize = 15, Foreground = AtlasPlatform.AtlasApp.BD(color), Margin = new Thickness(0, 0, 8, 0), VerticalAlignment = VerticalAlignment.Center });
-                inner.Children.Add(new TextBlock { Text = label, FontSize = 12, FontWeight = FontWeights.SemiBold, Foreground = AtlasPlatform.AtlasApp.B(color), VerticalAlignment = VerticalAlignment.Center });
+                inner.Children.Add(new TextBlock { Text = icon, FontFamily = new System.Windows.Media.FontFamily("Segoe MDL2 Assets"), FontSize = 15, Foreground = BD(color), Margin = new Thickness(0, 0, 8, 0), VerticalAlignment = VerticalAlignment.Center });
+                inner.Children.Add(new TextBlock { Text = label, FontSize = 12, FontWeight = FontWeights.SemiBold, Foreground = B(color), VerticalAlignment = VerticalAlignment.Center });
                 btn.Child = inner;
-                btn.MouseEnter += (s, e) => { btn.Background = AtlasPlatform.AtlasApp.Ba(color, 56); btn.BorderBrush = AtlasPlatform.AtlasApp.B(color); };
-                btn.MouseLeave += (s, e) => { btn.Background = AtlasPlatform.AtlasApp.Ba(color, 32); btn.BorderBrush = AtlasPlatform.AtlasApp.Ba(color, 85); };
+                btn.MouseEnter += (s, e) => { btn.Background = Ba(color, 56); btn.BorderBrush = B(color); };
+                btn.MouseLeave += (s, e) => { btn.Background = Ba(color, 32); btn.BorderBrush = Ba(color, 85); };
                 btn.MouseLeftButtonUp += (s, e) => act();
                 qRow.Children.Add(btn);
             };
@@ -210,7 +210,7 @@ namespace AtlasGuardian
 
             panel.Children.Add(qRow);
 
-            panel.Children.Add(AtlasPlatform.AtlasApp.AtlasSectionTitle("GUARDIAN CORE™"));
+            panel.Children.Add(AtlasSectionTitle("GUARDIAN CORE™"));
 
             // ════════════════════════════════════════════════════════════
             // GUARDIAN CORE™ — CENTRAL AI & COMMAND CENTER
@@ -229,7 +229,7 @@ namespace AtlasGuardian
 
             // ── Header row: Guardian Core™ identity + Active badge ─
             var coreHeader   = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(0, 0, 0, 10) };
-            var coreIconTb   = AtlasPlatform.AtlasApp.AtlasIcon("\uE8D7", "#22c55e", 16);
+            var coreIconTb   = AtlasIcon("\uE8D7", "#22c55e", 16);
             coreIconTb.Margin = new Thickness(0, 0, 8, 0);
             coreHeader.Children.Add(coreIconTb);
             var coreTitle = new StackPanel();
@@ -281,7 +281,7 @@ namespace AtlasGuardian
                 Margin          = new Thickness(0, 0, 0, 8),
                 HorizontalAlignment = HorizontalAlignment.Left
             };
-            iconBorder.Child = AtlasPlatform.AtlasApp.AtlasIcon(icon, color, 16);
+            iconBorder.Child = AtlasIcon(icon, color, 16);
             inner.Children.Add(iconBorder);
             inner.Children.Add(new TextBlock { Text = score.ToString(), FontSize = 26, FontWeight = FontWeights.Black, Foreground = B(color), LineHeight = 28 });
             inner.Children.Add(new TextBlock { Text = label, FontSize = 11, FontWeight = FontWeights.SemiBold, Foreground = Wx(), Margin = new Thickness(0, 4, 0, 2) });
@@ -293,26 +293,26 @@ namespace AtlasGuardian
         // ── Metrics fill helper (fresh call per dashboard render) ──────────
         private void FillMetrics(WrapPanel p, SystemHealth h)
         {
-            p.Children.Add(AtlasPlatform.AtlasApp.AtlasMetricTile("Disk Free", h.DiskFreePercent.ToString("F0") + "%",
+            p.Children.Add(AtlasMetricTile("Disk Free", h.DiskFreePercent.ToString("F0") + "%",
                 h.DiskFreePercent < 15 ? "#ef4444" : "#22c55e",
                 Sz(h.DiskFreeMB) + " ว่าง"));
-            p.Children.Add(AtlasPlatform.AtlasApp.AtlasMetricTile("Downloads", (h.DownloadsMB / 1024.0).ToString("F1") + " GB",
+            p.Children.Add(AtlasMetricTile("Downloads", (h.DownloadsMB / 1024.0).ToString("F1") + " GB",
                 h.DownloadsMB > 5000 ? "#f59e0b" : "#94a3b8", "โฟลเดอร์ Downloads"));
-            p.Children.Add(AtlasPlatform.AtlasApp.AtlasMetricTile("Backup", h.DaysSinceBackup < 0 ? "ไม่เคย" : h.DaysSinceBackup + " วัน",
+            p.Children.Add(AtlasMetricTile("Backup", h.DaysSinceBackup < 0 ? "ไม่เคย" : h.DaysSinceBackup + " วัน",
                 h.DaysSinceBackup > 7 || h.DaysSinceBackup < 0 ? "#ef4444" : "#22c55e", ""));
-            p.Children.Add(AtlasPlatform.AtlasApp.AtlasMetricTile("Scan", h.DaysSinceScan < 0 ? "ไม่เคย" : h.DaysSinceScan + " วัน",
+            p.Children.Add(AtlasMetricTile("Scan", h.DaysSinceScan < 0 ? "ไม่เคย" : h.DaysSinceScan + " วัน",
                 h.DaysSinceScan > 14 || h.DaysSinceScan < 0 ? "#f59e0b" : "#22c55e", ""));
-            p.Children.Add(AtlasPlatform.AtlasApp.AtlasMetricTile("RAM", h.RamUsedPercent.ToString("F0") + "%",
+            p.Children.Add(AtlasMetricTile("RAM", h.RamUsedPercent.ToString("F0") + "%",
                 h.RamUsedPercent > 80 ? "#f59e0b" : "#22c55e", "ใช้งานอยู่"));
-            p.Children.Add(AtlasPlatform.AtlasApp.AtlasMetricTile("CPU", h.CpuUsagePercent + "%",
+            p.Children.Add(AtlasMetricTile("CPU", h.CpuUsagePercent + "%",
                 h.CpuUsagePercent > 80 ? "#ef4444" : h.CpuUsagePercent > 60 ? "#f59e0b" : "#22c55e", "Load"));
-            p.Children.Add(AtlasPlatform.AtlasApp.AtlasMetricTile("Recycle", h.RecycleBinMB > 1024 ? (h.RecycleBinMB / 1024.0).ToString("F1") + " GB" : h.RecycleBinMB + " MB",
+            p.Children.Add(AtlasMetricTile("Recycle", h.RecycleBinMB > 1024 ? (h.RecycleBinMB / 1024.0).ToString("F1") + " GB" : h.RecycleBinMB + " MB",
                 h.RecycleBinMB > 1024 ? "#f59e0b" : "#64748b", "Recycle Bin"));
-            p.Children.Add(AtlasPlatform.AtlasApp.AtlasMetricTile("Startup", h.StartupCount + " รายการ",
+            p.Children.Add(AtlasMetricTile("Startup", h.StartupCount + " รายการ",
                 h.StartupChanged ? "#f59e0b" : "#64748b",
                 h.StartupChanged ? "มีเพิ่มใหม่!" : "ปกติ"));
             if (h.OldDownloadsCount > 0)
-                p.Children.Add(AtlasPlatform.AtlasApp.AtlasMetricTile("ไฟล์เก่า", h.OldDownloadsCount + " ไฟล์", "#f59e0b",
+                p.Children.Add(AtlasMetricTile("ไฟล์เก่า", h.OldDownloadsCount + " ไฟล์", "#f59e0b",
                     (h.OldDownloadsMB > 1024 ? (h.OldDownloadsMB / 1024.0).ToString("F1") + " GB" : h.OldDownloadsMB + " MB") + " > 30 วัน"));
         }
     }

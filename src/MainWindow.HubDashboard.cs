@@ -315,15 +315,15 @@ namespace AtlasGuardian
             int goalDone = System.Linq.Enumerable.Count(goals, gp => gp.Done);
             var goalBadge = new System.Windows.Controls.Border
             {
-                Background = AtlasPlatform.AtlasApp.Ba(goalDone == goals.Count ? "#22c55e" : "#3B82F6", 32),
-                BorderBrush = AtlasPlatform.AtlasApp.Ba(goalDone == goals.Count ? "#22c55e" : "#3B82F6", 85),
+                Background = Ba(goalDone == goals.Count ? "#22c55e" : "#3B82F6", 32),
+                BorderBrush = Ba(goalDone == goals.Count ? "#22c55e" : "#3B82F6", 85),
                 BorderThickness = new System.Windows.Thickness(1), CornerRadius = new System.Windows.CornerRadius(8),
                 Padding = new System.Windows.Thickness(10, 4, 10, 4)
             };
             goalBadge.Child = new System.Windows.Controls.TextBlock
             {
                 Text = goalDone + "/" + goals.Count + T(" done", " สำเร็จ"),
-                Foreground = AtlasPlatform.AtlasApp.B(goalDone == goals.Count ? "#22c55e" : "#38bdf8"),
+                Foreground = B(goalDone == goals.Count ? "#22c55e" : "#38bdf8"),
                 FontSize = 11, FontWeight = System.Windows.FontWeights.Bold
             };
             System.Windows.Controls.Grid.SetColumn(goalBadge, 1);
@@ -336,7 +336,7 @@ namespace AtlasGuardian
                 var goalItem = new System.Windows.Controls.Border
                 {
                     Background = BD(_isDark ? "#0b1220" : "#F8FAFC"),
-                    BorderBrush = AtlasPlatform.AtlasApp.Ba(g.Done ? "#22c55e" : g.Color, g.Done ? (byte)68 : (byte)102),
+                    BorderBrush = Ba(g.Done ? "#22c55e" : g.Color, g.Done ? (byte)68 : (byte)102),
                     BorderThickness = new System.Windows.Thickness(1), CornerRadius = new System.Windows.CornerRadius(14),
                     Padding = new System.Windows.Thickness(14, 12, 14, 12), Margin = new System.Windows.Thickness(0, 0, 14, 10),
                     MinWidth = 245, Cursor = System.Windows.Input.Cursors.Hand
@@ -349,8 +349,8 @@ namespace AtlasGuardian
                 var checkBox = new System.Windows.Controls.Border
                 {
                     Width = 24, Height = 24, CornerRadius = new System.Windows.CornerRadius(6),
-                    Background = AtlasPlatform.AtlasApp.Ba(g.Done ? "#22c55e" : "#1e3a5f", g.Done ? (byte)40 : (byte)53),
-                    BorderBrush = AtlasPlatform.AtlasApp.Ba(g.Done ? "#22c55e" : "#3B82F6", 119), BorderThickness = new System.Windows.Thickness(1),
+                    Background = Ba(g.Done ? "#22c55e" : "#1e3a5f", g.Done ? (byte)40 : (byte)53),
+                    BorderBrush = Ba(g.Done ? "#22c55e" : "#3B82F6", 119), BorderThickness = new System.Windows.Thickness(1),
                     Margin = new System.Windows.Thickness(0, 0, 12, 0), VerticalAlignment = System.Windows.VerticalAlignment.Center
                 };
                 checkBox.Child = AtlasIcon(g.Done ? "\uE73E" : "\uE70D", g.Done ? "#22c55e" : "#64748b", 12);
@@ -359,7 +359,7 @@ namespace AtlasGuardian
                 var goalIcon = new System.Windows.Controls.Border
                 {
                     Width = 42, Height = 42, CornerRadius = new System.Windows.CornerRadius(12),
-                    Background = AtlasPlatform.AtlasApp.Ba(g.Done ? "#22c55e" : g.Color, 34),
+                    Background = Ba(g.Done ? "#22c55e" : g.Color, 34),
                     Margin = new System.Windows.Thickness(0, 0, 12, 0), VerticalAlignment = System.Windows.VerticalAlignment.Center
                 };
                 var gIcon = AtlasIcon(g.Icon, g.Done ? "#22c55e" : g.Color, 18);

@@ -28,24 +28,24 @@ namespace AtlasGuardian
             var scroll = new ScrollViewer { VerticalScrollBarVisibility = ScrollBarVisibility.Auto, Background = BgMain() };
             var panel = new StackPanel { Margin = new Thickness(28, 24, 28, 28) };
             scroll.Content = panel;
-            panel.Children.Add(new TextBlock { Text = AtlasPlatform.AtlasApp.T("Memory", "Memory"), FontSize = 22, FontWeight = FontWeights.Bold, Foreground = TxMain(), Margin = new Thickness(0, 0, 0, 4) });
-            panel.Children.Add(new TextBlock { Text = AtlasPlatform.AtlasApp.T("RAM usage now lives inside Guardian", "การใช้ RAM ถูกรวมไว้ใน Guardian แล้ว"), FontSize = 13, Foreground = TxSub(), Margin = new Thickness(0, 0, 0, 18) });
+            panel.Children.Add(new TextBlock { Text = T("Memory", "Memory"), FontSize = 22, FontWeight = FontWeights.Bold, Foreground = TxMain(), Margin = new Thickness(0, 0, 0, 4) });
+            panel.Children.Add(new TextBlock { Text = T("RAM usage now lives inside Guardian", "การใช้ RAM ถูกรวมไว้ใน Guardian แล้ว"), FontSize = 13, Foreground = TxSub(), Margin = new Thickness(0, 0, 0, 18) });
 
             long ramFreeMb = Math.Max(0L, snapshot.RamTotalMB - snapshot.RamUsedMB);
             var metrics = new WrapPanel();
-            metrics.Children.Add(AtlasPlatform.AtlasApp.AtlasMetricTile("RAM Used", snapshot.RamUsedPercent + "%", RamColor(snapshot.RamUsedPercent, ramFreeMb), Sz(snapshot.RamUsedMB)));
-            metrics.Children.Add(AtlasPlatform.AtlasApp.AtlasMetricTile(AtlasPlatform.AtlasApp.T("Free", "เหลือใช้ได้"), Sz(ramFreeMb), RamColor(snapshot.RamUsedPercent, ramFreeMb), AtlasPlatform.AtlasApp.T("of ", "จาก ") + Sz(snapshot.RamTotalMB)));
+            metrics.Children.Add(AtlasMetricTile("RAM Used", snapshot.RamUsedPercent + "%", RamColor(snapshot.RamUsedPercent, ramFreeMb), Sz(snapshot.RamUsedMB)));
+            metrics.Children.Add(AtlasMetricTile(T("Free", "เหลือใช้ได้"), Sz(ramFreeMb), RamColor(snapshot.RamUsedPercent, ramFreeMb), T("of ", "จาก ") + Sz(snapshot.RamTotalMB)));
             panel.Children.Add(metrics);
 
-            var card = new Border { Background = AtlasPlatform.AtlasApp._isDark ? AtlasPlatform.AtlasApp.BD("#0B1220") : AtlasPlatform.AtlasApp.BD("#F8FAFC"), BorderBrush = AtlasPlatform.AtlasApp.BD(RamColor(snapshot.RamUsedPercent, ramFreeMb)), BorderThickness = new Thickness(1), CornerRadius = new CornerRadius(12), Padding = new Thickness(16, 13, 16, 13), Margin = new Thickness(0, 4, 0, 18) };
+            var card = new Border { Background = _isDark ? BD("#0B1220") : BD("#F8FAFC"), BorderBrush = BD(RamColor(snapshot.RamUsedPercent, ramFreeMb)), BorderThickness = new Thickness(1), CornerRadius = new CornerRadius(12), Padding = new Thickness(16, 13, 16, 13), Margin = new Thickness(0, 4, 0, 18) };
             var cardStack = new StackPanel();
-            cardStack.Children.Add(new TextBlock { Text = RamVerdictTitle(snapshot.RamUsedPercent, ramFreeMb), FontSize = 15, FontWeight = FontWeights.Bold, Foreground = AtlasPlatform.AtlasApp.BD(RamColor(snapshot.RamUsedPercent, ramFreeMb)), TextWrapping = TextWrapping.Wrap });
+            cardStack.Children.Add(new TextBlock { Text = RamVerdictTitle(snapshot.RamUsedPercent, ramFreeMb), FontSize = 15, FontWeight = FontWeights.Bold, Foreground = BD(RamColor(snapshot.RamUsedPercent, ramFreeMb)), TextWrapping = TextWrapping.Wrap });
             cardStack.Children.Add(new TextBlock { Text = RamVerdictBody(snapshot.RamUsedPercent, ramFreeMb), FontSize = 12.5, Foreground = TxSub(), TextWrapping = TextWrapping.Wrap, LineHeight = 20, Margin = new Thickness(0, 4, 0, 0) });
             card.Child = cardStack;
             panel.Children.Add(card);
 
-            panel.Children.Add(AtlasPlatform.AtlasApp.AtlasSectionTitle(AtlasPlatform.AtlasApp.T("WHAT IS USING IT", "อะไรใช้แรมอยู่")));
-            panel.Children.Add(new TextBlock { Text = AtlasPlatform.AtlasApp.T("Same program opened several times is grouped into one row.", "โปรแกรมเดียวกันที่เปิดหลายหน้าต่าง รวมเป็นบรรทัดเดียว"), FontSize = 11.5, Foreground = TxMuted(), Margin = new Thickness(0, 0, 0, 10) });
+            panel.Children.Add(AtlasSectionTitle(T("WHAT IS USING IT", "อะไรใช้แรมอยู่")));
+            panel.Children.Add(new TextBlock { Text = T("Same program opened several times is grouped into one row.", "โปรแกรมเดียวกันที่เปิดหลายหน้าต่าง รวมเป็นบรรทัดเดียว"), FontSize = 11.5, Foreground = TxMuted(), Margin = new Thickness(0, 0, 0, 10) });
             panel.Children.Add(BuildGroupedMemoryTable(_perfProcesses.Count == 0 ? CollectProcesses() : _perfProcesses, snapshot.RamTotalMB));
 
             return scroll;
@@ -57,10 +57,10 @@ namespace AtlasGuardian
             var scroll = new ScrollViewer { VerticalScrollBarVisibility = ScrollBarVisibility.Auto, Background = BgMain() };
             var panel = new StackPanel { Margin = new Thickness(28, 24, 28, 28) };
             scroll.Content = panel;
-            panel.Children.Add(new TextBlock { Text = AtlasPlatform.AtlasApp.T("Disk Health", "Disk Health"), FontSize = 22, FontWeight = FontWeights.Bold, Foreground = TxMain(), Margin = new Thickness(0, 0, 0, 4) });
-            panel.Children.Add(new TextBlock { Text = AtlasPlatform.AtlasApp.T("S.M.A.R.T. status and capacity for all drives", "สถานะ SMART และความจุของทุกไดรฟ์"), FontSize = 13, Foreground = TxSub(), Margin = new Thickness(0, 0, 0, 18) });
+            panel.Children.Add(new TextBlock { Text = T("Disk Health", "Disk Health"), FontSize = 22, FontWeight = FontWeights.Bold, Foreground = TxMain(), Margin = new Thickness(0, 0, 0, 4) });
+            panel.Children.Add(new TextBlock { Text = T("S.M.A.R.T. status and capacity for all drives", "สถานะ SMART และความจุของทุกไดรฟ์"), FontSize = 13, Foreground = TxSub(), Margin = new Thickness(0, 0, 0, 18) });
 
-            panel.Children.Add(AtlasPlatform.AtlasApp.AtlasSectionTitle(AtlasPlatform.AtlasApp.T("DRIVES", "DRIVES")));
+            panel.Children.Add(AtlasSectionTitle(T("DRIVES", "DRIVES")));
             bool any = false;
             try
             {
@@ -82,13 +82,13 @@ namespace AtlasGuardian
                     driveHeader.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
                     driveHeader.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
 
-                    var driveIcon = AtlasPlatform.AtlasApp.AtlasIcon("\uE958", "#94a3b8", 14);
+                    var driveIcon = AtlasIcon("\uE958", "#94a3b8", 14);
                     driveIcon.Margin = new Thickness(0, 0, 8, 0);
                     driveHeader.Children.Add(driveIcon);
                     var driveName = new TextBlock { Text = driveTitle, Foreground = TxMain(), FontSize = 14, FontWeight = FontWeights.SemiBold, VerticalAlignment = VerticalAlignment.Center, TextWrapping = TextWrapping.Wrap };
                     Grid.SetColumn(driveName, 1);
                     driveHeader.Children.Add(driveName);
-                    var freePct = new TextBlock { Text = pct.ToString("F0") + "% " + AtlasPlatform.AtlasApp.T("free", "ว่าง"), Foreground = B(pctColor), FontSize = 13, FontWeight = FontWeights.Bold, HorizontalAlignment = HorizontalAlignment.Right, VerticalAlignment = VerticalAlignment.Center };
+                    var freePct = new TextBlock { Text = pct.ToString("F0") + "% " + T("free", "ว่าง"), Foreground = B(pctColor), FontSize = 13, FontWeight = FontWeights.Bold, HorizontalAlignment = HorizontalAlignment.Right, VerticalAlignment = VerticalAlignment.Center };
                     Grid.SetColumn(freePct, 2);
                     driveHeader.Children.Add(freePct);
                     driveStack.Children.Add(driveHeader);
@@ -98,25 +98,25 @@ namespace AtlasGuardian
                     barBg.SizeChanged += (_, __) => barFg.Width = barBg.ActualWidth * usedPct / 100;
                     barBg.Child = barFg;
                     driveStack.Children.Add(barBg);
-                    driveStack.Children.Add(new TextBlock { Text = AtlasPlatform.AtlasApp.T("Free: ", "ว่าง: ") + Sz(freeMB) + "  ·  " + AtlasPlatform.AtlasApp.T("Total: ", "รวม: ") + totalGB + " GB", Foreground = TxSub(), FontSize = 11, Margin = new Thickness(0, 6, 0, 0) });
+                    driveStack.Children.Add(new TextBlock { Text = T("Free: ", "ว่าง: ") + Sz(freeMB) + "  ·  " + T("Total: ", "รวม: ") + totalGB + " GB", Foreground = TxSub(), FontSize = 11, Margin = new Thickness(0, 6, 0, 0) });
                     driveCard.Child = driveStack;
                     panel.Children.Add(driveCard);
                 }
             }
             catch
             {
-                panel.Children.Add(new TextBlock { Text = AtlasPlatform.AtlasApp.T("Could not read drives", "ไม่สามารถอ่านข้อมูล Drive ได้"), Foreground = TxSub(), FontSize = 13, Margin = new Thickness(0, 0, 0, 10) });
+                panel.Children.Add(new TextBlock { Text = T("Could not read drives", "ไม่สามารถอ่านข้อมูล Drive ได้"), Foreground = TxSub(), FontSize = 13, Margin = new Thickness(0, 0, 0, 10) });
             }
             if (!any)
             {
-                panel.Children.Add(new Border { Background = B("#1a2535"), BorderBrush = BgBdr(), BorderThickness = new Thickness(1), CornerRadius = new CornerRadius(8), Padding = new Thickness(14, 10, 14, 10), Margin = new Thickness(0, 0, 0, 12), Child = new TextBlock { Text = AtlasPlatform.AtlasApp.T("No ready drives detected.", "ยังไม่พบ Drive ที่พร้อมใช้งาน"), Foreground = TxSub(), FontSize = 12 } });
+                panel.Children.Add(new Border { Background = B("#1a2535"), BorderBrush = BgBdr(), BorderThickness = new Thickness(1), CornerRadius = new CornerRadius(8), Padding = new Thickness(14, 10, 14, 10), Margin = new Thickness(0, 0, 0, 12), Child = new TextBlock { Text = T("No ready drives detected.", "ยังไม่พบ Drive ที่พร้อมใช้งาน"), Foreground = TxSub(), FontSize = 12 } });
             }
 
-            panel.Children.Add(AtlasPlatform.AtlasApp.AtlasSectionTitle(AtlasPlatform.AtlasApp.T("SMART STATUS", "SMART STATUS")));
+            panel.Children.Add(AtlasSectionTitle(T("SMART STATUS", "SMART STATUS")));
             if (_perfDrives.Count == 0)
             {
                 var loading = new Border { Background = B("#1a2535"), BorderBrush = BgBdr(), BorderThickness = new Thickness(1), CornerRadius = new CornerRadius(8), Padding = new Thickness(14, 10, 14, 10), Margin = new Thickness(0, 0, 0, 8) };
-                loading.Child = new TextBlock { Text = AtlasPlatform.AtlasApp.T("S.M.A.R.T. data is loading in the background. Refresh to scan again.", "กำลังโหลดข้อมูล SMART ในพื้นหลัง กดรีเฟรชเพื่อตรวจอีกครั้ง"), Foreground = TxSub(), FontSize = 12, TextWrapping = TextWrapping.Wrap };
+                loading.Child = new TextBlock { Text = T("S.M.A.R.T. data is loading in the background. Refresh to scan again.", "กำลังโหลดข้อมูล SMART ในพื้นหลัง กดรีเฟรชเพื่อตรวจอีกครั้ง"), Foreground = TxSub(), FontSize = 12, TextWrapping = TextWrapping.Wrap };
                 panel.Children.Add(loading);
             }
             else
@@ -141,16 +141,16 @@ namespace AtlasGuardian
                 }
             }
 
-            var refresh = AtlasPlatform.AtlasApp.AtlasBtn(AtlasPlatform.AtlasApp.T("Refresh Disk Health", "รีเฟรช Disk Health"), "#1e3a5f", "#f1f5f9");
+            var refresh = AtlasBtn(T("Refresh Disk Health", "รีเฟรช Disk Health"), "#1e3a5f", "#f1f5f9");
             refresh.Margin = new Thickness(0, 8, 0, 0);
             refresh.Click += delegate
             {
                 refresh.IsEnabled = false;
-                SetBottomStatus(AtlasPlatform.AtlasApp.T("Scanning drive data...", "กำลังตรวจข้อมูล Drive..."));
+                SetBottomStatus(T("Scanning drive data...", "กำลังตรวจข้อมูล Drive..."));
                 ThreadPool.QueueUserWorkItem(_ =>
                 {
                     var drives = CollectDriveHealth();
-                    Dispatcher.BeginInvoke(new Action(() => { _perfDrives = drives; _lastDriveCollect = DateTime.Now; refresh.IsEnabled = true; SetBottomStatus(AtlasPlatform.AtlasApp.T("Drive data updated", "อัปเดตข้อมูล Drive แล้ว")); NavigateTo("DiskHealth"); }));
+                    Dispatcher.BeginInvoke(new Action(() => { _perfDrives = drives; _lastDriveCollect = DateTime.Now; refresh.IsEnabled = true; SetBottomStatus(T("Drive data updated", "อัปเดตข้อมูล Drive แล้ว")); NavigateTo("DiskHealth"); }));
                 });
             };
             panel.Children.Add(refresh);
@@ -161,7 +161,7 @@ namespace AtlasGuardian
         {
             var border = new Border { Background = Ba(color, 32), BorderBrush = Ba(color, 85), BorderThickness = new Thickness(1), CornerRadius = new CornerRadius(10), Padding = new Thickness(14, 9, 14, 9), Margin = new Thickness(0, 0, 10, 8), Cursor = System.Windows.Input.Cursors.Hand };
             var stack = new StackPanel { Orientation = Orientation.Horizontal };
-            var icn = AtlasPlatform.AtlasApp.AtlasIcon(icon, color, 15);
+            var icn = AtlasIcon(icon, color, 15);
             icn.Margin = new Thickness(0, 0, 8, 0);
             stack.Children.Add(icn);
             stack.Children.Add(new TextBlock { Text = label, Foreground = B(color), FontSize = 12, FontWeight = FontWeights.SemiBold, VerticalAlignment = VerticalAlignment.Center });
@@ -174,9 +174,9 @@ namespace AtlasGuardian
         {
             if (procs == null || procs.Count == 0)
             {
-                var empty = AtlasPlatform.AtlasApp.AtlasCard(10);
+                var empty = AtlasCard(10);
                 var es = new StackPanel();
-                es.Children.Add(new TextBlock { Text = AtlasPlatform.AtlasApp.T("No process data yet", "ยังไม่มีข้อมูล Process"), Foreground = TxSub(), FontSize = 13 });
+                es.Children.Add(new TextBlock { Text = T("No process data yet", "ยังไม่มีข้อมูล Process"), Foreground = TxSub(), FontSize = 13 });
                 empty.Child = es;
                 return empty;
             }
@@ -185,7 +185,7 @@ namespace AtlasGuardian
             headerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
             headerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(100) });
             headerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(60) });
-            headerGrid.Children.Add(new TextBlock { Text = AtlasPlatform.AtlasApp.T("Process", "โปรแกรม"), FontSize = 11, FontWeight = FontWeights.Bold, Foreground = TxMuted() });
+            headerGrid.Children.Add(new TextBlock { Text = T("Process", "โปรแกรม"), FontSize = 11, FontWeight = FontWeights.Bold, Foreground = TxMuted() });
             var hm = new TextBlock { Text = "RAM (MB)", FontSize = 11, FontWeight = FontWeights.Bold, Foreground = TxMuted(), HorizontalAlignment = HorizontalAlignment.Right };
             var hp = new TextBlock { Text = "PID", FontSize = 11, FontWeight = FontWeights.Bold, Foreground = TxMuted(), HorizontalAlignment = HorizontalAlignment.Right };
             Grid.SetColumn(hm, 1); Grid.SetColumn(hp, 2);
