@@ -41,7 +41,7 @@ namespace AtlasGuardian
             runPanel.Children.Add(runIc);
             runPanel.Children.Add(new TextBlock { Text = T("Run diagnosis", "เริ่มตรวจอาการ"), Foreground = Brushes.White, FontWeight = FontWeights.Bold, FontSize = 13, VerticalAlignment = VerticalAlignment.Center });
             _diagRunBtn.Child = runPanel;
-            _diagRunBtn.MouseLeftButtonUp += (a,b) => RunDiagnostics();
+            _diagRunBtn.MouseLeftButtonUp += (s,e) => RunDiagnostics();
             pickStack.Children.Add(_diagRunBtn);
 
             _diagStatus = new TextBlock { Text = T("Reads only this PC's own Windows records. Nothing is sent anywhere.", "อ่านเฉพาะบันทึกของเครื่องนี้ ไม่มีการส่งข้อมูลออกไปไหน"), FontSize = 11, Foreground = TxMuted(), Margin = new Thickness(0, 10, 0, 0), TextWrapping = TextWrapping.Wrap };

@@ -128,11 +128,11 @@ namespace AtlasGuardian
         UIElement BuildToolLaunchedView(string name, string icon, string color, bool launched)
         {
             var panel = new StackPanel { HorizontalAlignment = System.Windows.HorizontalAlignment.Center, VerticalAlignment = System.Windows.VerticalAlignment.Center, Margin = new Thickness(0, 80, 0, 0) };
-            var ico = AtlasIcon(icon.ToString(), color, 48); ico.HorizontalAlignment = System.Windows.HorizontalAlignment.Center; ico.Margin = new Thickness(0,0,0,16);
+            var ico = AtlasIcon(icon, color, 48); ico.HorizontalAlignment = System.Windows.HorizontalAlignment.Center; ico.Margin = new Thickness(0,0,0,16);
             panel.Children.Add(ico);
             panel.Children.Add(new TextBlock { Text = name, FontSize = 22, FontWeight = FontWeights.Bold, Foreground = TxMain(), HorizontalAlignment = System.Windows.HorizontalAlignment.Center, Margin = new Thickness(0,0,0,6) });
-            panel.Children.Add(new TextBlock { Text = launched ? AtlasApp.T("Launched successfully — window is opening", "เปิดใช้งานแล้ว — หน้าต่างกำลังเปิด") : AtlasApp.T("Could not start it — see the status bar below", "เปิดไม่สำเร็จ — ดูสาเหตุที่แถบสถานะด้านล่าง"), FontSize = 13, Foreground = launched ? TxSub() : BD("#ef4444"), HorizontalAlignment = System.Windows.HorizontalAlignment.Center });
-            var backBtn = AtlasBtn(AtlasApp.T("Back to Dashboard", "กลับหน้าหลัก"), "#0e7490", "#f1f5f9");
+            panel.Children.Add(new TextBlock { Text = launched ? T("Launched successfully — window is opening", "เปิดใช้งานแล้ว — หน้าต่างกำลังเปิด") : T("Could not start it — see the status bar below", "เปิดไม่สำเร็จ — ดูสาเหตุที่แถบสถานะด้านล่าง"), FontSize = 13, Foreground = launched ? TxSub() : BD("#ef4444"), HorizontalAlignment = System.Windows.HorizontalAlignment.Center });
+            var backBtn = AtlasBtn(T("Back to Dashboard", "กลับหน้าหลัก"), "#0e7490", "#f1f5f9");
             backBtn.Margin = new Thickness(0, 20, 0, 0);
             backBtn.Click += (s,e) => NavigateTo("Dashboard");
             panel.Children.Add(backBtn);
@@ -142,10 +142,10 @@ namespace AtlasGuardian
         UIElement BuildComingSoonView(string name, string icon, string color)
         {
             var panel = new StackPanel { HorizontalAlignment = System.Windows.HorizontalAlignment.Center, VerticalAlignment = System.Windows.VerticalAlignment.Center, Margin = new Thickness(0, 80, 0, 0) };
-            var ico = AtlasIcon(icon.ToString(), color, 48); ico.HorizontalAlignment = System.Windows.HorizontalAlignment.Center; ico.Margin = new Thickness(0,0,0,16);
+            var ico = AtlasIcon(icon, color, 48); ico.HorizontalAlignment = System.Windows.HorizontalAlignment.Center; ico.Margin = new Thickness(0,0,0,16);
             panel.Children.Add(ico);
             panel.Children.Add(new TextBlock { Text = name, FontSize = 22, FontWeight = FontWeights.Bold, Foreground = TxMain(), HorizontalAlignment = System.Windows.HorizontalAlignment.Center, Margin = new Thickness(0,0,0,6) });
-            panel.Children.Add(new TextBlock { Text = AtlasApp.T("Coming Soon — stay tuned!", "กำลังพัฒนา — รอติดตาม!"), FontSize = 13, Foreground = B("#f59e0b"), HorizontalAlignment = System.Windows.HorizontalAlignment.Center });
+            panel.Children.Add(new TextBlock { Text = T("Coming Soon — stay tuned!", "กำลังพัฒนา — รอติดตาม!"), FontSize = 13, Foreground = B("#f59e0b"), HorizontalAlignment = System.Windows.HorizontalAlignment.Center });
             return panel;
         }
 
